@@ -1,0 +1,20 @@
+using System;
+
+namespace CORE.Repositories
+{
+    public enum RepositoryEvents
+    {
+        BeforeUpdate,
+        AfterUpdate,
+        BeforeAddNew,
+        AfterAddNew,
+        BeforeDelete,
+        AfterDelete,
+    }
+
+    public interface IRepositoryEventManager
+    {
+        void SubScribe();
+        event EventHandler RepositoryRecordEvent;
+    }
+}

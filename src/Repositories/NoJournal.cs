@@ -1,0 +1,12 @@
+#region
+
+using System;
+
+#endregion
+
+namespace CORE.Repositories
+{
+    public class NoJournal : Attribute
+    {
+    }
+}

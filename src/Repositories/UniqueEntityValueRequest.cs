@@ -1,0 +1,10 @@
+using System;
+
+namespace CORE.Repositories
+{
+    public class UniqueEntityValueRequest
+    {
+        public string FieldName { get; set; }
+        public Object FieldValue { get; set; }
+    }
+}
