@@ -158,7 +158,7 @@ namespace CORE
         {
             get {
                 string appPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
-                if (appPath.StartsWith(@"file:\")) appPath = appPath.Substring(6);
+                if (appPath.StartsWith("file:")) appPath = appPath.Substring(appPath.StartsWith(@"file:\") ? 6 : 5);
                 return appPath;
             }
         }
@@ -809,7 +809,7 @@ namespace CORE.Support
         private string AppPath()
         {
             string appPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
-            if (appPath.StartsWith(@"file:\")) appPath = appPath.Substring(6);
+            if (appPath.StartsWith("file:")) appPath = appPath.Substring(appPath.StartsWith(@"file:\") ? 6 : 5);
             return appPath;
         }
 

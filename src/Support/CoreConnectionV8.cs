@@ -989,7 +989,7 @@ namespace CORE.Support
 
         public virtual T Upsert<T>(string repoName, T item, bool journalize = true)
         {
-            var response = Upsert(repoName, item, journalize);
+            var response = Upsert(repoName, (object)item, journalize);
             if (response == null)
                 return default(T);
 
