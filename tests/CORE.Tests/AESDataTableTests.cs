@@ -1,0 +1,97 @@
+using System.Data;
+using System.Security.Cryptography;
+using CORE.Encryption.Extensions;
+using Xunit;
+
+namespace CORE.Tests;
+
+public class AESDataTableTests
+{
+    private const string Key = "table key";
+
+    private static DataTable People()
+    {
+        var table = new DataTable();
+        table.Columns.Add("Name");
+        table.Columns.Add("Email");
+        table.Rows.Add("Ann", "ann@example.org");
+        table.Rows.Add("Bob", "bob@example.org");
+        return table;
+    }
+
+    [Fact]
+    public void EncryptThenDecryptGivesTheTableBack()
+    {
+        foreach (var key in new object[] { Key, RandomNumberGenerator.GetBytes(32) })
+        {
+            var encrypted = People().AESEncrypt("IV", key);
+            Assert.True(encrypted.Columns.Contains("IV"));
+            Assert.NotEqual(encrypted.Rows[0]["IV"], encrypted.Rows[1]["IV"]);
+            Assert.NotEqual("Ann", encrypted.Rows[0]["Name"]);
+            Assert.NotEqual("ann@example.org", encrypted.Rows[0]["Email"]);
+
+            var decrypted = encrypted.AESDecrypt("iv", key);
+            Assert.Equal("Ann", decrypted.Rows[0]["Name"]);
+            Assert.Equal("bob@example.org", decrypted.Rows[1]["Email"]);
+        }
+    }
+
+    [Fact]
+    public void IgnoreAndOnlyLeaveTheirColumnsAlone()
+    {
+        var ignored = People().AESEncryptIgnore("IV", Key, "Name");
+        Assert.Equal("Ann", ignored.Rows[0]["Name"]);
+        Assert.NotEqual("ann@example.org", ignored.Rows[0]["Email"]);
+        var back = ignored.AESDecryptIgnore("IV", Key, "Name");
+        Assert.Equal("Ann", back.Rows[0]["Name"]);
+        Assert.Equal("ann@example.org", back.Rows[0]["Email"]);
+
+        var only = People().AESEncryptOnly("IV", Key, "Email");
+        Assert.Equal("Bob", only.Rows[1]["Name"]);
+        Assert.NotEqual("bob@example.org", only.Rows[1]["Email"]);
+        var onlyBack = only.AESDecryptOnly("IV", Key, "Email");
+        Assert.Equal("Bob", onlyBack.Rows[1]["Name"]);
+        Assert.Equal("bob@example.org", onlyBack.Rows[1]["Email"]);
+    }
+
+    [Fact]
+    public void AnUnknownColumnThrowsAndLeavesTheInputAlone()
+    {
+        var table = People();
+        Assert.Throws<ArgumentException>(() => table.AESEncryptIgnore("IV", Key, "Phone"));
+        Assert.Throws<ArgumentException>(() => table.AESEncryptOnly("IV", Key, "Phone"));
+        Assert.False(table.Columns.Contains("IV"));
+
+        var encrypted = table.AESEncrypt("IV", Key);
+        Assert.Throws<ArgumentException>(() => encrypted.AESDecryptIgnore("IV", Key, "Phone"));
+        Assert.Throws<ArgumentException>(() => encrypted.AESDecryptOnly("IV", Key, "Phone"));
+    }
+
+    [Fact]
+    public void BlankCellsAreNotEncrypted()
+    {
+        var table = People();
+        table.Rows.Add("Cy", "  ");
+        table.Rows.Add(DBNull.Value, "cy@example.org");
+
+        var encrypted = table.AESEncrypt("IV", Key);
+        Assert.Equal("  ", encrypted.Rows[2]["Email"]);
+        Assert.Equal(DBNull.Value, encrypted.Rows[3]["Name"]);
+        var decrypted = encrypted.AESDecrypt("IV", Key);
+        Assert.Equal("  ", decrypted.Rows[2]["Email"]);
+        Assert.Equal("cy@example.org", decrypted.Rows[3]["Email"]);
+    }
+
+    [Fact]
+    public void AWrongKeyDoesNotGiveTheTextBack()
+    {
+        var encrypted = People().AESEncrypt("IV", Key);
+        try
+        {
+            Assert.NotEqual("ann@example.org", encrypted.AESDecrypt("IV", "another key").Rows[0]["Email"]);
+        }
+        catch (CryptographicException)
+        {
+        }
+    }
+}
