@@ -446,7 +446,7 @@ namespace CORE.Support
             if (!IsOnline(true))
                 return;
 
-            var response = CoreConnector.DeleteAsync("Entity/" + repoName + "/" + key);
+            var response = CoreConnector.DeleteAsync("Entity/" + repoName + "/" + key).GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -489,7 +489,7 @@ namespace CORE.Support
 
             try
             {
-                var rsp = CoreConnector.PostAsync("LimsConnect/RecordError", email);
+                var rsp = CoreConnector.PostAsync("LimsConnect/RecordError", email).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
@@ -607,7 +607,7 @@ namespace CORE.Support
 
             try
             {
-                var response = CoreConnector.GetAsync("LimsConnect/ProcessNotifications");
+                var response = CoreConnector.GetAsync("LimsConnect/ProcessNotifications").GetAwaiter().GetResult();
             }
             catch
             {
@@ -622,7 +622,7 @@ namespace CORE.Support
 
             try
             {
-                var response = CoreConnector.GetAsync("LimsConnect/CleanUp");
+                var response = CoreConnector.GetAsync("LimsConnect/CleanUp").GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
