@@ -40,7 +40,7 @@ namespace CORE.Support
         {
             if (!coreApiLocation.EndsWith("/")) coreApiLocation += "/";
             var handler = new HttpClientHandler { CookieContainer = new CookieContainer(), UseCookies = true };
-            _client = new HttpClient(handler) { BaseAddress = new Uri(coreApiLocation), Timeout = TimeSpan.FromSeconds(100) };
+            _client = new HttpClient(handler) { BaseAddress = new Uri(coreApiLocation) };
             _jsonSettings = useHandlerJson ? FileStorage.SerializerSettings : new JsonSerializerSettings();
         }
 

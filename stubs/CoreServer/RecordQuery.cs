@@ -101,10 +101,8 @@ public static class RecordQuery
         {
             case null: return null;
             case JValue { Type: JTokenType.Null or JTokenType.Undefined }: return null;
-            case JValue v when v.Value is DateTime or DateTimeOffset: return JsonConvert.SerializeObject(v.Value).Trim('"');
             case JValue v: return Convert.ToString(v.Value, CultureInfo.InvariantCulture);
             case JToken t: return t.ToString(Formatting.None);
-            case DateTime or DateTimeOffset: return JsonConvert.SerializeObject(value).Trim('"');
             default: return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
     }
