@@ -626,7 +626,7 @@ namespace CORE
             get
             {
                 var ret = string.IsNullOrEmpty(FullName) ? FirstName + " " + LastName : FullName;
-                if (string.IsNullOrEmpty(LastName) && string.IsNullOrEmpty(FirstName) && string.IsNullOrEmpty(FullName))
+                if (string.IsNullOrEmpty(LastName) && string.IsNullOrEmpty(FirstName) && string.IsNullOrWhiteSpace(FullName))
                     ret = EmailAddress;
                 return ret;
             }

@@ -46,9 +46,11 @@ public class ServiceTests(CoreServerFixture server)
         Assert.Contains(_core.GetAllUsers(), u => JObject.FromObject(u)["UserName"].Value<string>() == "lab");
 
         var name = "user" + Guid.NewGuid().ToString("N");
-        var user = (JObject)_core.UpdateUser(JObject.FromObject(new UserInfo { UserName = name, TempPassword = "first-pass" }));
+        var user = (JObject)_core.UpdateUser(JObject.FromObject(new UserInfo { UserName = name, TempPassword = "first-pass", Profile = { EmailAddress = name + "@core.local" } }));
         Assert.False(string.IsNullOrEmpty(user["Key"].Value<string>()));
-        Assert.Equal(name, server.Connect(name, "first-pass").GetCurrentUser().UserName);
+        var current = server.Connect(name, "first-pass").GetCurrentUser();
+        Assert.Equal(name, current.UserName);
+        Assert.Equal(name + "@core.local", current.Profile.AddressingName);
 
         user["TempPassword"] = "second-pass";
         _core.UpdateUser(user);
