@@ -1115,7 +1115,7 @@ namespace CORE.Support
             var nex = ex.GetBaseException();
             while (nex.InnerException != null)
             {
-                nex = nex.GetBaseException();
+                nex = nex.InnerException;
             }
             //Show CoreOffline Exception
             if (nex.Message.ToLower().StartsWith($"no connection could be made"))

@@ -46,6 +46,20 @@ public class QueryTests(CoreServerFixture server)
         Assert.Equal(new[] { "Bob", "Di" }, Find(repo, either));
     }
 
+    private class SeveralFailures(string url) : Support.CoreConnectionV8(url, "admin", "admin-pass")
+    {
+        public override DataRequestFilter ConvertToDataRequestFilter(QueryFilterInfo query) =>
+            throw new AggregateException(new InvalidOperationException("first"), new InvalidOperationException("second"));
+    }
+
+    [Fact]
+    public void AFailureWithSeveralCausesIsHandedOnWithoutHanging()
+    {
+        var query = Task.Run(() => new SeveralFailures(server.Url).Query("Facility", "Name", "North Lab"));
+        var failure = Assert.Throws<AggregateException>(() => query.Wait(TimeSpan.FromSeconds(5)));
+        Assert.Equal("first", failure.InnerException.Message);
+    }
+
     [Fact]
     public void QueriesAreOrderedPagedAndCounted()
     {
