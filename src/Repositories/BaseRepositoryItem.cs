@@ -41,6 +41,7 @@ namespace CORE.Repositories
                     _key = value.ToUpper();
                 else
                     _key = string.Empty;
+                _keyEncoded = string.Empty;
             }
         }
 

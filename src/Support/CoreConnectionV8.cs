@@ -362,7 +362,10 @@ namespace CORE.Support
         public virtual T GetOrNewByClientKey<T>(string repoName, string clientUniqueName, string clientKey)
         {
             var x = GetOrNewByClientKey(repoName, clientUniqueName, clientKey);
-            return JObject.FromObject(x).ToObject<T>();
+            if (x == null)
+                return default(T);
+
+            return x.ToObject<T>();
         }
 
         /// <summary>
@@ -446,7 +449,7 @@ namespace CORE.Support
             if (!IsOnline(true))
                 return;
 
-            var response = CoreConnector.DeleteAsync("Entity/" + repoName + "/" + key).GetAwaiter().GetResult();
+            var response = CoreConnector.DeleteAsync("Entity/" + ChangeToOldRepoName(repoName) + "/" + key).GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -569,6 +572,9 @@ namespace CORE.Support
 
         public virtual List<RunnerInfo> GetServiceRunners(int maxNumberToGet = 50)
         {
+            if (!IsOnline(true))
+                return new List<RunnerInfo>();
+
             try
             {
                 var response = CoreConnector.GetAsync<List<RunnerInfo>>($"LimsConnect/GetSyncRunners/{maxNumberToGet}").GetAwaiter().GetResult();
@@ -665,12 +671,18 @@ namespace CORE.Support
 
         public virtual string RunControllerPostMethod(string controllerName, string method, object bodyParameter)
         {
+            if (!IsOnline(true))
+                return null;
+
             var response = CoreConnector.PostAsync(controllerName + "/" + method, bodyParameter).GetAwaiter().GetResult();
             return response;
         }
 
         public virtual string RunControllerGetMethod(string controllerName, string method, List<string> parameters)
         {
+            if (!IsOnline(true))
+                return null;
+
             var theUrl = controllerName + "/" + method;
             if (parameters != null)
             {
@@ -723,7 +735,7 @@ namespace CORE.Support
 
                 var request = ConvertToDataRequestFilter(filter);
                 request.DataRequestKey = ChangeToOldRepoName(request.DataRequestKey);
-                var results = CoreConnector.PostAsync<CORE.Repositories.QueryResult>("Data/GetData/" + repoName, request).GetAwaiter().GetResult();
+                var results = CoreConnector.PostAsync<CORE.Repositories.QueryResult>("Data/GetData/" + request.DataRequestKey, request).GetAwaiter().GetResult();
                 return results;
             }
             catch (Exception ex)
@@ -911,6 +923,9 @@ namespace CORE.Support
 
         private JObject AddReportToOldSystem(object item)
         {
+            if (!IsOnline(true))
+                return null;
+
             try
             {
                 var key = Guid.NewGuid().ToString();
@@ -1179,8 +1194,13 @@ namespace CORE.Support
 
         public string GetReport(string Key)
         {
+            if (!IsOnline(true))
+                return null;
+
             var byteArray = CoreConnector.GetByteArrayAsync("GetReportbyKey/" + Key).GetAwaiter().GetResult();
-            var filepath = Path.ChangeExtension(Path.GetTempFileName(), "pdf");
+            var tempFile = Path.GetTempFileName();
+            var filepath = Path.ChangeExtension(tempFile, "pdf");
+            File.Move(tempFile, filepath, true);
             File.WriteAllBytes(filepath, byteArray);
 
             return filepath;
