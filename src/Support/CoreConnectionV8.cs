@@ -1127,11 +1127,7 @@ namespace CORE.Support
         internal Exception HandleException(Exception ex)
         {
             //Check to see if we are offline if so handle it here.
-            var nex = ex.GetBaseException();
-            while (nex.InnerException != null)
-            {
-                nex = nex.InnerException;
-            }
+            var nex = ex.GetInnerException();
             //Show CoreOffline Exception
             if (nex.Message.ToLower().StartsWith($"no connection could be made"))
                 return new CoreOfflineException(nex.Message, nex);
