@@ -808,9 +808,7 @@ namespace CORE.Support
 
         private string AppPath()
         {
-            string appPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
-            if (appPath.StartsWith("file:")) appPath = appPath.Substring(appPath.StartsWith(@"file:\") ? 6 : 5);
-            return appPath;
+            return FileStorage.CurrentAppPath;
         }
 
         private void SaveLog()
