@@ -135,11 +135,11 @@ namespace CORE.Support
 
             try
             {
-                var x = new Dictionary<string, string>();
-                x.Add("ClientName", keyName);
-                x.Add("Value", name);
+                var request = new Dictionary<string, string>();
+                request.Add("ClientName", keyName);
+                request.Add("Value", name);
 
-                var response = CoreConnector.PostAsync<UserInfo>("Account/GetUserByClientKey", x).GetAwaiter().GetResult();
+                var response = CoreConnector.PostAsync<UserInfo>("Account/GetUserByClientKey", request).GetAwaiter().GetResult();
                 return response;
             }
             catch (Exception ex)
@@ -361,11 +361,11 @@ namespace CORE.Support
 
         public virtual T GetOrNewByClientKey<T>(string repoName, string clientUniqueName, string clientKey)
         {
-            var x = GetOrNewByClientKey(repoName, clientUniqueName, clientKey);
-            if (x == null)
+            var response = GetOrNewByClientKey(repoName, clientUniqueName, clientKey);
+            if (response == null)
                 return default(T);
 
-            return x.ToObject<T>();
+            return response.ToObject<T>();
         }
 
         /// <summary>
@@ -407,8 +407,7 @@ namespace CORE.Support
 
             try
             {
-                var x = CoreConnector.GetAsync<UserInfo>("LimsConnect/GetCurrentUser").GetAwaiter().GetResult();
-                _currentUser = x;
+                _currentUser = CoreConnector.GetAsync<UserInfo>("LimsConnect/GetCurrentUser").GetAwaiter().GetResult();
                 return _currentUser;
             }
             catch (Exception ex)
@@ -707,12 +706,9 @@ namespace CORE.Support
                 request.DataRequestKey = ChangeToOldRepoName(request.DataRequestKey);
 
                 if (request.DataRequestKey.StartsWith("StaticData"))
-                {
-                    var jo = CoreConnector.PostAsync<CORE.Repositories.QueryResult>("Data/GetData/" + request.DataRequestKey, request).GetAwaiter().GetResult();
-                    return jo;
-                }
-                var x = CoreConnector.PostAsync<CORE.Repositories.QueryResult>("Data/Query", request).GetAwaiter().GetResult();
-                return x;
+                    return CoreConnector.PostAsync<CORE.Repositories.QueryResult>("Data/GetData/" + request.DataRequestKey, request).GetAwaiter().GetResult();
+
+                return CoreConnector.PostAsync<CORE.Repositories.QueryResult>("Data/Query", request).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
