@@ -238,8 +238,7 @@ namespace CORE
         { 
             if (!dataString.StartsWith("{"))
             {
-                var ret0 = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(dataString, FileStorage.SerializerSettings);
-                return ret0;
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(dataString, FileStorage.SerializerSettings);
             }
             //The serializer doesn't capture strict MS formats.Specifically, DateTimes come in here looking like:
             //"StatusChangeDate": "/Date(1547679069000)/",

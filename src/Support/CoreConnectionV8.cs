@@ -448,7 +448,7 @@ namespace CORE.Support
             if (!IsOnline(true))
                 return;
 
-            var response = CoreConnector.DeleteAsync("Entity/" + ChangeToOldRepoName(repoName) + "/" + key).GetAwaiter().GetResult();
+            CoreConnector.DeleteAsync("Entity/" + ChangeToOldRepoName(repoName) + "/" + key).GetAwaiter().GetResult();
         }
 
         /// <summary>
@@ -461,7 +461,7 @@ namespace CORE.Support
 
             try
             {
-                var rsp = CoreConnector.PutAsync("LimsConnect/SendEmail", email).GetAwaiter().GetResult();
+                CoreConnector.PutAsync("LimsConnect/SendEmail", email).GetAwaiter().GetResult();
             }
             catch
             {
@@ -491,7 +491,7 @@ namespace CORE.Support
 
             try
             {
-                var rsp = CoreConnector.PostAsync("LimsConnect/RecordError", email).GetAwaiter().GetResult();
+                CoreConnector.PostAsync("LimsConnect/RecordError", email).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
@@ -593,7 +593,7 @@ namespace CORE.Support
             IsOnline(true);
             try
             {
-                var response = CoreConnector.PutAsync("LimsConnect/ArchiveJournal", serviceJournalKey).GetAwaiter().GetResult();
+                CoreConnector.PutAsync("LimsConnect/ArchiveJournal", serviceJournalKey).GetAwaiter().GetResult();
                 return true;
             }
             catch (Exception ex)
@@ -612,7 +612,7 @@ namespace CORE.Support
 
             try
             {
-                var response = CoreConnector.GetAsync("LimsConnect/ProcessNotifications").GetAwaiter().GetResult();
+                CoreConnector.GetAsync("LimsConnect/ProcessNotifications").GetAwaiter().GetResult();
             }
             catch
             {
@@ -627,7 +627,7 @@ namespace CORE.Support
 
             try
             {
-                var response = CoreConnector.GetAsync("LimsConnect/CleanUp").GetAwaiter().GetResult();
+                CoreConnector.GetAsync("LimsConnect/CleanUp").GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
@@ -847,7 +847,7 @@ namespace CORE.Support
 
                 var location = "LimsConnect/UpsertClientKey";
 
-                var response = CoreConnector.PutAsync(location, item).GetAwaiter().GetResult();
+                CoreConnector.PutAsync(location, item).GetAwaiter().GetResult();
 
                 return true;
             }
@@ -924,8 +924,6 @@ namespace CORE.Support
 
             try
             {
-                var key = Guid.NewGuid().ToString();
-
                 var api = $"Reporting/AddReportInfoFromClient";
                 var response = CoreConnector.PostAsync<ReportInfo>(api, item).GetAwaiter().GetResult();
                 if (response == null)
@@ -1012,7 +1010,7 @@ namespace CORE.Support
             try
             {
                 IsOnline(false);
-                var response = CoreConnector.PostAsync("LimsConnect/RestartService", null).GetAwaiter().GetResult();
+                CoreConnector.PostAsync("LimsConnect/RestartService", null).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
