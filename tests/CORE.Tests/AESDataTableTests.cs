@@ -39,19 +39,20 @@ public class AESDataTableTests
     [Fact]
     public void IgnoreAndOnlyLeaveTheirColumnsAlone()
     {
-        var ignored = People().AESEncryptIgnore("IV", Key, "Name");
-        Assert.Equal("Ann", ignored.Rows[0]["Name"]);
-        Assert.NotEqual("ann@example.org", ignored.Rows[0]["Email"]);
-        var back = ignored.AESDecryptIgnore("IV", Key, "Name");
-        Assert.Equal("Ann", back.Rows[0]["Name"]);
-        Assert.Equal("ann@example.org", back.Rows[0]["Email"]);
-
-        var only = People().AESEncryptOnly("IV", Key, "Email");
-        Assert.Equal("Bob", only.Rows[1]["Name"]);
-        Assert.NotEqual("bob@example.org", only.Rows[1]["Email"]);
-        var onlyBack = only.AESDecryptOnly("IV", Key, "Email");
-        Assert.Equal("Bob", onlyBack.Rows[1]["Name"]);
-        Assert.Equal("bob@example.org", onlyBack.Rows[1]["Email"]);
+        var cases = new (Func<DataTable, DataTable> encrypt, Func<DataTable, DataTable> decrypt)[]
+        {
+            (t => t.AESEncryptIgnore("IV", Key, "Name"), t => t.AESDecryptIgnore("IV", Key, "Name")),
+            (t => t.AESEncryptOnly("IV", Key, "Email"), t => t.AESDecryptOnly("IV", Key, "Email"))
+        };
+        foreach (var (encrypt, decrypt) in cases)
+        {
+            var encrypted = encrypt(People());
+            Assert.Equal("Bob", encrypted.Rows[1]["Name"]);
+            Assert.NotEqual("bob@example.org", encrypted.Rows[1]["Email"]);
+            var back = decrypt(encrypted);
+            Assert.Equal("Bob", back.Rows[1]["Name"]);
+            Assert.Equal("bob@example.org", back.Rows[1]["Email"]);
+        }
     }
 
     [Fact]
